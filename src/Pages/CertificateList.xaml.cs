@@ -1,6 +1,3 @@
-using FortressDesktop.Beans;
-using FortressDesktop.Dialogs;
-using FortressDesktop.Extentions;
 using FortressDesktop.Models;
 using FortressDesktop.Properties;
 using FortressDesktop.Utils;

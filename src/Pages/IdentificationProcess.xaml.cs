@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Navigation;
-using FortressDesktop.Helpers;
 using CefSharp;
 using CefSharp.Wpf;
 using Newtonsoft.Json;

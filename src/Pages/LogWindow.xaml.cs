@@ -9,6 +9,8 @@ using System.IO;
 using Microsoft.Win32;
 using log4net.Repository.Hierarchy;
 using log4net;
+using FortressDesktop.Utils;
+using Logger = FortressDesktop.Utils.Logger;
 
 
 namespace FortressDesktop.Pages

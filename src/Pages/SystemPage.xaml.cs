@@ -1,8 +1,6 @@
-using FortressDesktop.Beans;
 using FortressDesktop.Utils;
 using System.Windows.Controls;
 using System.Windows;
-using FortressDesktop.Dialogs;
 
 
 

@@ -11,7 +11,6 @@ using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
-using FortressDesktop.Exceptions;
 using FortressDesktop.Models;
 using FortressDesktop.Properties;
 using Newtonsoft.Json;

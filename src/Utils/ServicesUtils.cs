@@ -12,6 +12,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
 using System.Management;
 using System.Net.NetworkInformation;
+using DataFormat = RestSharp.DataFormat;
 
 namespace FortressDesktop.Utils
 {
