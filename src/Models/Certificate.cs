@@ -70,8 +70,7 @@ namespace FortressDesktop.Models
                 try
                 {
                     // Generamos un certificados con la pem entregada por el core
-                    X509Certificate2 cert = new X509Certificate2();
-                    cert.Import(Convert.FromBase64String(pem));
+                    X509Certificate2 cert = new X509Certificate2(Convert.FromBase64String(pem));
                     return cert.PublicKey.Key.KeySize / 8;
                 }
                 catch
@@ -92,8 +91,7 @@ namespace FortressDesktop.Models
             {
                 try
                 {
-                    X509Certificate2 cert = new X509Certificate2();
-                    cert.Import(Convert.FromBase64String(pem));
+                    X509Certificate2 cert = new X509Certificate2(Convert.FromBase64String(pem));
 
                     RSAParameters pars = cert.GetRSAPublicKey().ExportParameters(false);
 
@@ -133,8 +131,7 @@ namespace FortressDesktop.Models
         {
             get
             {
-                X509Certificate2 x509 = new X509Certificate2();
-                x509.Import(Convert.FromBase64String(pem));
+                X509Certificate2 x509 = new X509Certificate2(Convert.FromBase64String(pem));
                 return x509.Thumbprint;
             }
             set { }
@@ -147,8 +144,7 @@ namespace FortressDesktop.Models
         {
             get
             {
-                X509Certificate2 x509 = new X509Certificate2();
-                x509.Import(Convert.FromBase64String(pem));
+                X509Certificate2 x509 = new X509Certificate2(Convert.FromBase64String(pem));
                 return x509;
             }
             set { }
