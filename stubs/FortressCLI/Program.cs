@@ -19,7 +19,11 @@ namespace FortressCLI
             try
             {
                 X509Certificate2 certificate = new X509Certificate2(args[1]);
-                certificate.FriendlyName = args.Length > 3 ? args[3] : string.Empty;
+                // Stores on Unix keep no friendly name.
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                {
+                    certificate.FriendlyName = args.Length > 3 ? args[3] : string.Empty;
+                }
                 X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
                 store.Open(OpenFlags.ReadWrite);
                 store.Add(certificate);

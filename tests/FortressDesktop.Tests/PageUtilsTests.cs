@@ -8,6 +8,11 @@ namespace FortressDesktop.Tests
 {
     public class PageUtilsTests
     {
+        public PageUtilsTests()
+        {
+            TestEnvironment.Prepare();
+        }
+
         [Fact]
         public void GetCurrentVersion_ParsesTheProductVersion()
         {

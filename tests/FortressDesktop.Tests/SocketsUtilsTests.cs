@@ -12,6 +12,11 @@ namespace FortressDesktop.Tests
 {
     public class SocketsUtilsTests
     {
+        public SocketsUtilsTests()
+        {
+            TestEnvironment.Prepare();
+        }
+
         [Fact]
         public void GetSocketPortForUser_SkipsABusyPort()
         {

@@ -1,9 +1,11 @@
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using FortressDesktop.Models;
+using FortressDesktop.Properties;
 using Xunit;
 
 // The tests share the settings, the certificate cache and the certificate store.
@@ -26,17 +28,35 @@ namespace FortressDesktop.Tests
 
         static TestEnvironment()
         {
+            // Mono saves the settings that still hold their default as empty values, which a later
+            // run, or a later first read in this run, would get back: each run starts from the
+            // defaults and reads them all before anything is saved.
+            string localData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            foreach (string company in Directory.Exists(localData) ? Directory.GetDirectories(localData) : new string[0])
+            {
+                foreach (string settings in Directory.GetDirectories(company, "FortressDesktop.Tests_*"))
+                {
+                    Directory.Delete(settings, true);
+                }
+            }
+            foreach (SettingsProperty property in Settings.Default.Properties)
+            {
+                Assert.NotNull(Settings.Default[property.Name]);
+            }
+
             string appData = Path.Combine(Path.GetTempPath(), "FortressDesktop.Tests");
             Directory.CreateDirectory(appData);
             Environment.SetEnvironmentVariable("AppData", appData);
 
-            // Mono starts the tool only from a file of this literal name, with its run bit.
-            string tool = Path.Combine(Environment.CurrentDirectory, @"Resources\exec\FortressCLI.exe");
-            Directory.CreateDirectory(Path.GetDirectoryName(tool));
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FortressCLI.exe"), tool, true);
+            // ProviderUtils starts Resources\exec\FortressCLI.exe. Mono reads it at the path with
+            // '/' and starts it from a file whose name is that literal text, with its run bit.
+            string tool = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FortressCLI.exe");
+            Directory.CreateDirectory(Path.Combine("Resources", "exec"));
+            File.Copy(tool, Path.Combine("Resources", "exec", "FortressCLI.exe"), true);
             if (Path.DirectorySeparatorChar == '/')
             {
-                Process.Start("chmod", "+x \"" + tool + "\"").WaitForExit();
+                File.Copy(tool, @"Resources\exec\FortressCLI.exe", true);
+                Process.Start("chmod", "+x \"Resources\\exec\\FortressCLI.exe\"").WaitForExit();
             }
         }
 
