@@ -147,6 +147,8 @@ namespace FortressDesktop {
         {
             var mainWindow = (Application.Current.MainWindow as MainWindow);
             mainWindow.RedirectErrorPage(e.Exception.StackTrace.ToString());
+            // Handled, so the program goes on and the error page can be used.
+            e.Handled = true;
         }
     }
 }

@@ -151,8 +151,8 @@ namespace FortressDesktop.Models
         }
 
         /// <summary>
-        /// dateExpired counts milliseconds since the Unix epoch. "hh" is a 12-hour clock with no
-        /// AM/PM marker, so 0 shows as 01/01/1970 12:00:00.
+        /// dateExpired counts milliseconds since the Unix epoch, shown on the 24-hour clock, so 0
+        /// shows as 01/01/1970 00:00:00.
         /// </summary>
         public string dateExpiredFormatted
         {
@@ -161,7 +161,7 @@ namespace FortressDesktop.Models
                 DateTime unixStart = new DateTime(1970, 01, 01);
                 DateTime myDate = unixStart.AddMilliseconds(dateExpired);
 
-                return myDate.ToString("dd/MM/yyyy hh:mm:ss", CultureInfo.InvariantCulture);
+                return myDate.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
             }
             set { }
         }

@@ -2,6 +2,7 @@ using FortressDesktop.Models;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows;
 
@@ -137,9 +138,9 @@ namespace FortressDesktop.Utils
                             logger.LogWarningMessage("PEM of certificate " + cert.cnSubject + " is no correct. Is null or empty");
                         }
                     }
-                    // Only null PEMs are removed; empty strings are logged above but kept, and
-                    // Convert.FromBase64String in ImportCertificate accepts an empty string.
-                    certificates.certificates.RemoveAll(x => x.pem == null);
+                    // Null and empty PEMs are both removed, since an empty one throws on every
+                    // thumbprint read.
+                    certificates.certificates.RemoveAll(x => String.IsNullOrEmpty(x.pem));
                 }
             }
             catch (Exception ex)
@@ -387,9 +388,9 @@ namespace FortressDesktop.Utils
         private static void DeleteCerCode(string code)
         {
             string activates = Properties.Settings.Default.activates;
-            // Plain substring replace: removing code "1" from "11,1," also strips the tail of
-            // "11," and leaves "1," behind.
-            activates = activates.Replace(code + ",", "");
+            // Only whole entries equal to the code are removed, so removing "1" from "11,1," leaves
+            // "11,".
+            activates = String.Concat(activates.Split(',').Where(c => c.Length > 0 && c != code).Select(c => c + ","));
             Properties.Settings.Default.activates = activates;
             Properties.Settings.Default.Save();
             logger.LogInfoMessage("Delete active certificate in setting file");

@@ -25,6 +25,13 @@ namespace FortressDesktop.Tests
         }
 
         [Fact]
+        public void DateExpiredFormatted_UsesThe24HourClock()
+        {
+            long expiry = (long)(new DateTime(2030, 1, 2, 15, 4, 5) - new DateTime(1970, 1, 1)).TotalMilliseconds;
+            Assert.Equal("02/01/2030 15:04:05", new Certificate { dateExpired = expiry }.dateExpiredFormatted);
+        }
+
+        [Fact]
         public void ListCompare_GivesTheCachedCertificatesThatTheServiceNoLongerHas()
         {
             List<Certificate> cached = new List<Certificate> { new Certificate { code = "A" }, new Certificate { code = "B" } };

@@ -48,6 +48,14 @@ namespace FortressDesktop.Tests
         }
 
         [Fact]
+        public void ImportCertificate_ClearsOnlyTheExactCode()
+        {
+            Settings.Default.activates = "11,1,";
+            CertificateUtils.ImportCertificate("1", true, new Certificates { certificates = new List<Certificate>() });
+            Assert.Equal("11,", Settings.Default.activates);
+        }
+
+        [Fact]
         public void RemoveAllCertificate_RemovesTheCachedCertificates()
         {
             X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
