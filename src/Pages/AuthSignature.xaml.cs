@@ -31,6 +31,7 @@ namespace FortressDesktop.Pages
 
         private void AuthSignature_Unloaded(object sender, RoutedEventArgs e)
         {
+            Application.Current.MainWindow.Closing -= Window_Closed;
         }
 
         private void AuthSignature_Loaded(object sender, RoutedEventArgs e)
@@ -57,6 +58,7 @@ namespace FortressDesktop.Pages
 
             var mainWindow = Window.GetWindow(this) as MainWindow;
             mainWindow.GridFooter.Visibility = Visibility.Hidden;
+            mainWindow.Closing += Window_Closed;
         }
 
         private void HideAndRedirect(int? typeOperation = null)

@@ -60,14 +60,14 @@ app.MapGet("/oauth2/v1/auth", (string user_code, string signature_code, string r
         question = "¿Autoriza a la aplicación de escritorio a usar los certificados del usuario " + user_code + "?";
     }
     return Results.Content("<html><body><p>" + WebUtility.HtmlEncode(question) + "</p><form method='post'>" +
-        "<button name='decision' value='allow'>Autorizar</button> <button name='decision' value='deny'>Rechazar</button>" +
+        "<input type='submit' name='decision' value='Autorizar'> <input type='submit' name='decision' value='Rechazar'>" +
         "</form></body></html>", "text/html; charset=utf-8");
 });
 
 app.MapPost("/oauth2/v1/auth", async (HttpRequest request, string user_code, string signature_code, string redirect_uri) =>
 {
     IFormCollection form = await request.ReadFormAsync();
-    if (form["decision"] != "allow")
+    if (form["decision"] != "Autorizar")
     {
         return Results.Redirect(WithQuery(redirect_uri, "error=access_denied"));
     }
