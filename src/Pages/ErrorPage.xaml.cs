@@ -35,12 +35,21 @@ namespace FortressDesktop.Pages
         private async void BTSendErro_Click(object sender, RoutedEventArgs e)
         {
             PRSendEmail.Visibility = Visibility.Visible;
-            // Sending runs off the UI thread so the progress ring keeps animating; an exception
-            // from SendEmail propagates out of this async void handler after the ring was shown.
-            await System.Threading.Tasks.Task.Run(() =>
+            // Sending runs off the UI thread so the progress ring keeps animating; a failed send
+            // hides the ring and tells the user why.
+            try
             {
-                PageUtils.SendEmail(PageUtils.ComposeHTMLError(_error), null);
-            });
+                await System.Threading.Tasks.Task.Run(() =>
+                {
+                    PageUtils.SendEmail(PageUtils.ComposeHTMLError(_error), null);
+                });
+            }
+            catch (Exception ex)
+            {
+                PRSendEmail.Visibility = Visibility.Hidden;
+                MessageBox.Show("No se ha podido enviar la información del error al equipo de soporte. " + ex.Message);
+                return;
+            }
             PRSendEmail.Visibility = Visibility.Hidden;
             MessageBox.Show("Se ha enviado correctamente la información del error al equipo de soporte.");
         }

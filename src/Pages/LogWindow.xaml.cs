@@ -91,9 +91,17 @@ namespace FortressDesktop.Pages
         {
             this.PRSendEmail.Visibility = Visibility.Visible;            
             // Sending runs on a pool thread so the window stays responsive. The success message
-            // shows on every completed call; a thrown exception skips it and leaves the ring
-            // visible.
-            await Task.Run(() => PageUtils.SendEmail(PageUtils.ComposeHTMLLog(), filename));
+            // shows on every completed call; a failed send hides the ring and tells the user why.
+            try
+            {
+                await Task.Run(() => PageUtils.SendEmail(PageUtils.ComposeHTMLLog(), filename));
+            }
+            catch (Exception ex)
+            {
+                this.PRSendEmail.Visibility = Visibility.Collapsed;
+                MessageBox.Show("No se ha podido enviar la información del error al equipo de soporte. " + ex.Message);
+                return;
+            }
             this.PRSendEmail.Visibility = Visibility.Collapsed;
 
             MessageBox.Show("Se ha enviado correctamente la información del error al equipo de soporte.");

@@ -81,15 +81,20 @@ namespace FortressDesktop.Utils
                     smtp.Send(mailObj);
                 }
 
-                mailObj.Dispose();
                 result = "Correo electrónico fue enviado satisfactoriamente.";
             }
             catch (Exception ex)
             {
+                // The failure goes on to the caller, which tells the user.
                 result = "Error enviando correo electrónico: " + ex.Message;
+                throw;
             }
-
-            Console.WriteLine(result);
+            finally
+            {
+                // Disposing the message also releases the attached file.
+                mailObj.Dispose();
+                Console.WriteLine(result);
+            }
         }
 
         public static string ComposeHTMLLog()

@@ -1,3 +1,4 @@
+using System;
 using FortressDesktop.Properties;
 using FortressDesktop.Utils;
 using Xunit;
@@ -31,6 +32,22 @@ namespace FortressDesktop.Tests
             finally
             {
                 Settings.Default.userCode = userCode;
+            }
+        }
+
+        [Fact]
+        public void SendEmail_ReportsAFailedSendToTheCaller()
+        {
+            // Nothing listens on this machine's mail port.
+            string smtpHost = Settings.Default.smtpHost;
+            Settings.Default.smtpHost = "localhost";
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => PageUtils.SendEmail("<p>error</p>", null));
+            }
+            finally
+            {
+                Settings.Default.smtpHost = smtpHost;
             }
         }
     }
