@@ -129,26 +129,29 @@ namespace FortressDesktop {
             return strArgs;
         }
         /// <summary>
-        /// The error page gets only the stack trace here, while the AppDomain handler passes the
-        /// full exception text.
+        /// The error page gets the full exception text here, as from the AppDomain handler: the
+        /// aggregate exception was never thrown, so it has no stack trace of its own. Both can run off
+        /// the UI thread, so the main window is looked up through the dispatcher; before it exists
+        /// there is no error page to show.
         /// </summary>
         void TaskScheduler_UnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs e)
         {
-            var mainWindow = (Application.Current.MainWindow as MainWindow);
-            mainWindow.RedirectErrorPage(e.Exception.StackTrace.ToString());
+            var mainWindow = Dispatcher.Invoke(() => Application.Current.MainWindow as MainWindow);
+            mainWindow?.RedirectErrorPage(e.Exception.ToString());
         }
         void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            var mainWindow = (Application.Current.MainWindow as MainWindow);
-            mainWindow.RedirectErrorPage(e.ExceptionObject.ToString());
+            var mainWindow = Dispatcher.Invoke(() => Application.Current.MainWindow as MainWindow);
+            mainWindow?.RedirectErrorPage(e.ExceptionObject.ToString());
         }
 
         void Current_DispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
         {
             var mainWindow = (Application.Current.MainWindow as MainWindow);
-            mainWindow.RedirectErrorPage(e.Exception.StackTrace.ToString());
-            // Handled, so the program goes on and the error page can be used.
-            e.Handled = true;
+            mainWindow?.RedirectErrorPage(e.Exception.StackTrace.ToString());
+            // Handled once the error page shows, so the program goes on and it can be used; before
+            // the main window exists the exception still ends the program.
+            e.Handled = mainWindow != null;
         }
     }
 }
