@@ -28,12 +28,14 @@ namespace FortressDesktop.Pages
         {
             InitializeComponent();
             this.Loaded += CertificateList_Loaded;
+            this.backgroundWorker1.DoWork += new DoWorkEventHandler(this.backgroundWorker1_DoWork);
+            this.backgroundWorker1.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.backgroundWorker1_RunWorkerCompleted);
         }
 
         /// <summary>
         /// Resets the per-session app flags, checks for an upgrade, then starts the first
-        /// certificate sync in the background. The handlers are attached here, so each extra Loaded
-        /// event would attach them again and make each completion run once more.
+        /// certificate sync in the background. The worker's handlers are attached once, in the
+        /// constructor, so an extra Loaded event runs one more sync and one completion.
         /// </summary>
         private async void CertificateList_Loaded(object sender, RoutedEventArgs e)
         {
@@ -97,8 +99,6 @@ namespace FortressDesktop.Pages
 
             this.backgroundWorker1.WorkerReportsProgress = true;
             this.backgroundWorker1.WorkerSupportsCancellation = true;
-            this.backgroundWorker1.DoWork += new DoWorkEventHandler(this.backgroundWorker1_DoWork);
-            this.backgroundWorker1.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.backgroundWorker1_RunWorkerCompleted);
 
             logger.LogInfoMessage("Run backgroundWorker async!");
             backgroundWorker1.RunWorkerAsync();
@@ -135,9 +135,9 @@ namespace FortressDesktop.Pages
             catch (Exception ex)
             {
                 logger.LogError("SynchronizeCertificates: " + ex.Message);
-                MainWindow main = Window.GetWindow(this) as MainWindow;
-                // This runs off the UI thread, so any UI work done by the redirect happens away
-                // from the dispatcher.
+                // This runs off the UI thread, so the window is looked up through the dispatcher;
+                // the redirect passes its own work there too.
+                MainWindow main = Dispatcher.Invoke(() => Window.GetWindow(this)) as MainWindow;
                 main.RedirectErrorPage(ex);
             }            
         }
@@ -240,6 +240,7 @@ namespace FortressDesktop.Pages
             catch(Exception ex)
             {
                 logger.LogError("backgroundWorker1_RunWorkerCompleted: " + ex.Message);
+                (Application.Current.MainWindow as MainWindow).RedirectErrorPage(ex);
             }                      
         }
 
