@@ -383,7 +383,15 @@ namespace FortressDesktop.Pages
         private void BTNewUrl_Click(object sender, RoutedEventArgs e)
         {
             // --- Check current client socket port number
-            int newSocketPort = Convert.ToInt32(TBSocketPort.Text);
+            // An empty box or a value with a dot or hyphen, which the input filter lets through,
+            // is no port: the modal stays open with the port error.
+            int newSocketPort;
+            if (!int.TryParse(TBSocketPort.Text, out newSocketPort))
+            {
+                TBError.Visibility = Visibility.Visible;
+                TBError.Text = Properties.Resources.ErrorSocketPortNotAvailable;
+                return;
+            }
 
             // Availability is checked only when the port differs. A failed check returns before
             // the URL is looked at, so neither value is saved and the modal stays open.
