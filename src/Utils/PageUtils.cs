@@ -163,9 +163,11 @@ namespace FortressDesktop.Utils
         {
             try
             {
-                Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(path);
-                if (rk == null) return "";
-                return (string)rk.GetValue(key);
+                using (Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(path))
+                {
+                    if (rk == null) return "";
+                    return (string)rk.GetValue(key);
+                }
             }
             catch
             {
@@ -202,7 +204,8 @@ namespace FortressDesktop.Utils
         public static Process RunningInstance()
         {
             Process current = Process.GetCurrentProcess();
-            Process[] localByName = Process.GetProcesses();
+            // Only processes of the same name, whose modules this process can read, are compared.
+            Process[] localByName = Process.GetProcessesByName(current.ProcessName);
             int currentSessionID = Process.GetCurrentProcess().SessionId;
 
             foreach (Process process in localByName.Where(p => p.SessionId == currentSessionID).ToArray())
@@ -213,7 +216,7 @@ namespace FortressDesktop.Utils
 
 
                     if (executingFile.Replace("/", @"\") ==
-                        current.MainModule.FileName)
+                        process.MainModule.FileName)
                     {
                         return process;
                     }
@@ -248,13 +251,16 @@ namespace FortressDesktop.Utils
             if (Settings.Default.isUpgradeAllow)
             {
                 string result;
-                result = await new HttpClient
+                using (HttpClient httpClient = new HttpClient
                 {
                     DefaultRequestHeaders =
                     {
                         {"Cache-Control", "no-cache"}
                     }
-                }.GetStringAsync(new Uri(Settings.Default.urlLastestVersion));
+                })
+                {
+                    result = await httpClient.GetStringAsync(new Uri(Settings.Default.urlLastestVersion));
+                }
 
 
                 FortressDesktop.Models.Version lastVersion = new Models.Version();
@@ -290,7 +296,8 @@ namespace FortressDesktop.Utils
             try
             {
                 var upgradeAvailable = await CheckUpgrade();
-                if (upgradeAvailable != 0)
+                // 1 and 2 offer an upgrade; 0 is none and -1 means upgrades are off.
+                if (upgradeAvailable > 0)
                 {
                     var urlDownload = (System.Windows.Application.Current as App).urlDownload;
                     WebClient client = new WebClient();
@@ -401,14 +408,16 @@ namespace FortressDesktop.Utils
         private static string GetProcessOwner(int processId)
         {
             string query = "Select * From Win32_Process Where ProcessID = " + processId;
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(query);
-            ManagementObjectCollection moc = searcher.Get();
-            foreach (ManagementObject mo in moc)
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(query))
+            using (ManagementObjectCollection moc = searcher.Get())
             {
-                string[] args = new string[] { string.Empty };
-                if (Convert.ToInt32(mo.InvokeMethod("GetOwner", args)) == 0)
+                foreach (ManagementObject mo in moc)
                 {
-                    return args[0];
+                    string[] args = new string[] { string.Empty };
+                    if (Convert.ToInt32(mo.InvokeMethod("GetOwner", args)) == 0)
+                    {
+                        return args[0];
+                    }
                 }
             }
 
