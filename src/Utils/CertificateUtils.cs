@@ -119,9 +119,9 @@ namespace FortressDesktop.Utils
             }
             catch (Exception ex)
             {
-                // The sync runs this off the UI thread, so the window is looked up through the
-                // dispatcher.
-                (Application.Current.Dispatcher.Invoke(() => Window.GetWindow(Application.Current.MainWindow)) as MainWindow).RedirectErrorPage(ex);
+                // The sync runs this off the UI thread, so the window is looked up on the
+                // dispatcher's thread.
+                Application.Current.Dispatcher.Invoke(() => (Window.GetWindow(Application.Current.MainWindow) as MainWindow).RedirectErrorPage(ex));
             }
 
             if (certificates.certificates != null)
