@@ -131,8 +131,10 @@ namespace FortressDesktop.Models
         {
             get
             {
-                X509Certificate2 x509 = new X509Certificate2(Convert.FromBase64String(pem));
-                return x509.Thumbprint;
+                using (X509Certificate2 x509 = new X509Certificate2(Convert.FromBase64String(pem)))
+                {
+                    return x509.Thumbprint;
+                }
             }
             set { }
         }

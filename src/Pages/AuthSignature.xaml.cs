@@ -32,6 +32,8 @@ namespace FortressDesktop.Pages
         private void AuthSignature_Unloaded(object sender, RoutedEventArgs e)
         {
             Application.Current.MainWindow.Closing -= Window_Closed;
+            // The unused window made with the page leaves the application's windows with it.
+            navWindow.Close();
         }
 
         private void AuthSignature_Loaded(object sender, RoutedEventArgs e)

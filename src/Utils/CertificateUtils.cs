@@ -177,7 +177,15 @@ namespace FortressDesktop.Utils
                     // comparison needs both lists, so a failed fetch removes nothing.
                     foreach (var cert in Certificate.ListCompare(_CertificateLocal, _CertificateService))
                     {
-                        ProviderUtils.RemoveCertificate(cert);
+                        // One failed removal does not stop the others.
+                        try
+                        {
+                            ProviderUtils.RemoveCertificate(cert);
+                        }
+                        catch (Exception ex)
+                        {
+                            logger.LogError("SynchronizeCertificates error: " + ex);
+                        }
                     }
                 }
                 else
@@ -333,11 +341,13 @@ namespace FortressDesktop.Utils
                             // after the import attempt.
                             File.WriteAllBytes(pathCer + cert.code + ".cer", byteCert);
                             logger.LogInfoMessage("cer created in: " + pathCer + cert.code + ".cer");
-                            if (!ProviderUtils.ImportCertificate(pathCer + cert.code + ".cer", cert.code, cert.description))
+                            bool imported = ProviderUtils.ImportCertificate(pathCer + cert.code + ".cer", cert.code, cert.description);
+                            if (!imported)
                             {
                                 logger.LogInfoMessage("Unable to import the certificate");
                             }
-                            if (saveCode)
+                            // Only an imported certificate is kept in the activates setting.
+                            if (saveCode && imported)
                             {
                                 // The activates setting is a comma-terminated list of codes such
                                 // as "a,b,". DeleteCerCode depends on each code being followed by
@@ -349,10 +359,15 @@ namespace FortressDesktop.Utils
                             // can be left on disk.
                             System.IO.File.Delete(pathCer + cert.code + ".cer");
                             logger.LogInfoMessage("cer deteted from: " + pathCer + cert.code + ".cer");
+                            if (!imported)
+                            {
+                                return false;
+                            }
                         }
                         catch (Exception ex)
                         {
                             logger.LogError("ActionCertificate error: " + ex.StackTrace);
+                            return false;
                         }
 
                     }

@@ -66,6 +66,11 @@ namespace FortressDesktop.Utils
             {
                 logger.LogError("Error en la función de ImportCertificate: " + e.StackTrace);
             }
+            finally
+            {
+                // Releases the process handle and the redirected output on every return.
+                proc.Dispose();
+            }
             logger.LogInfoMessage("------- Fin false Function ImportCertificate -------");
             return false;
         }
@@ -172,6 +177,7 @@ namespace FortressDesktop.Utils
                 if (certs.Count > 0)
                 {
                     logger.LogInfoMessage("Certificate exits in X509Store");
+                    storeMy.Close();
                     return true;
                 }
                 else
