@@ -130,9 +130,9 @@ namespace FortressDesktop {
         }
         /// <summary>
         /// The error page gets the full exception text here, as from the AppDomain handler: the
-        /// aggregate exception was never thrown, so it has no stack trace of its own. Both can run off
-        /// the UI thread, so the main window is looked up through the dispatcher; before it exists
-        /// there is no error page to show.
+        /// aggregate exception was never thrown, so it has no stack trace of its own. Both can run
+        /// off the UI thread, so the main window is looked up through the dispatcher; before it
+        /// exists there is no error page to show.
         /// </summary>
         void TaskScheduler_UnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs e)
         {
